@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Move : MonoBehaviour
+{
+    public bool move = true;
+}
