@@ -114,7 +114,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Run_EachTapAddsSpeed()
+    public void Run_EachTapAddsSpeed_UpToMaxSpeed()
     {
         NewGame(2);
         var run = (Run)Player.instance.action;
@@ -124,6 +124,9 @@ public class JobTests
         Assert.Equal(2, run.animator.GetFloat("speed"));
         Do("wait 1");
         Assert.InRange(run.transform.position.x - x, 2f, 2.2f);
+        Do("down", "down");
+        Assert.Equal(3, run.GetComponent<SimpleMove>().moveVector.x);
+        Assert.Equal(3, run.animator.GetFloat("speed"));
     }
 
     [Fact]
@@ -151,8 +154,8 @@ public class JobTests
         Assert.Equal("ALL LEVELS COMPLETE!", Scene.messageText.text);
         Do("wait 3");
         Assert.True(Scene.scoreWindow.activeSelf);
-        Assert.Equal("5100", Scene.scoreWindowController.scoreText.text);
-        Assert.Contains("leaderboard YOUR_LEADERBOARD_ID: score 5100", Output);
+        Assert.Equal("5200", Scene.scoreWindowController.scoreText.text);
+        Assert.Contains("leaderboard YOUR_LEADERBOARD_ID: score 5200", Output);
         Do("click ScoreOk", "wait 1");
         Assert.False(Scene.scoreWindow.activeSelf);
         Assert.Equal("TO BE CONTINUED...", Scene.messageText.text);
@@ -195,6 +198,7 @@ public class JobTests
     public void GameOver_VideoAdGivesThreeLives_RestartFromStartClearsThePlayer()
     {
         Game.player.lives.Value = 0;
+        Do("music 0.3");
         NewGame(2);
         Do("touch Lose", "wait 1.1", "click ShowVideoAd", "wait 0.1");
         Assert.Equal(3, Game.player.lives.Value);
@@ -205,6 +209,9 @@ public class JobTests
         Assert.Equal(10, Game.player.lives.Value);
         Assert.False(Find("GameOver").activeSelf);
         Assert.IsType<Jump>(Player.instance.action);
+        Assert.Equal(0.75f, Scene.musicSlider.value);
+        Do("music 0.2");
+        Assert.Equal(0.2f, Game.AudioControl.music_audioSource.volume);
     }
 
     [Fact]

@@ -441,6 +441,7 @@ namespace Dordevel
         public void RestartFromStart()
         {
             player.Clear ();
+            ConnectPlayerDataToGameScreen();
 
             scene.gameOverTween.OpenCloseObjectAnimation();
             StartLevel();
@@ -567,7 +568,7 @@ namespace Dordevel
 
         public void ShowScore()
         {
-            player.gameStats.score.Value = 5000 - 50 * instance.player.gameStats.deaths + 100 * instance.player.gameStats.stars.Value;
+            player.gameStats.score.Value = 5000 - 50 * instance.player.gameStats.deaths + 100 * instance.player.gameStats.starsTotal;
 
             scene.ShowScore();
             scene.scoreWindowController.ShowScore();

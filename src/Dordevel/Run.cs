@@ -11,13 +11,11 @@ namespace Dordevel
 
         public void SpeedUp()
         {
-            // Each tap adds SpeedStep to horizontal speed and resets z to 0; MaxSpeed is not
-            // applied.
-            s.moveVector = new Vector3(s.moveVector.x + SpeedStep, s.moveVector.y, 0);
+            // Each tap adds SpeedStep to horizontal speed, up to MaxSpeed, and resets z to 0.
+            s.moveVector = new Vector3(Mathf.Min(s.moveVector.x + SpeedStep, MaxSpeed), s.moveVector.y, 0);
 
-            // The animator speed parameter grows by the same step, so animation pace follows
-            // movement speed.
-            var speed = animator.GetFloat("speed") + SpeedStep;
+            // The animator speed parameter follows movement speed.
+            var speed = s.moveVector.x;
            
             animator.SetFloat("speed", speed);
         }
