@@ -248,8 +248,9 @@ public static class Example
         Thing("Star", "Star", 3, 1).AddComponent<Rotate>().angleSpeed = 90;
         var laser = Thing("Laser", "Lose", 5, 1);
         laser.AddComponent<SpriteRenderer>();
-        laser.AddComponent<Laser>().OnTime = 2;
-        laser.GetComponent<Laser>().OffTime = 1;
+        var times = laser.AddComponent<Laser>();
+        times.OnTime = 2;
+        times.OffTime = 1;
         var moving = Make("MovingPlatform", null, 7, 1);
         var platform = moving.AddComponent<MovingPlatform>();
         platform.MoveSpeed = 2;

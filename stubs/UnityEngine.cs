@@ -19,7 +19,7 @@ namespace UnityEngine
         public static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static int frame, sceneToLoad = -1;
-        public static double time;
+        internal static double time;
         public static bool running = true;
 
         public static void Reset()

@@ -46,6 +46,7 @@ public class JobTests
         Assert.Equal("GET READY!", LocalizedText.LocalString("level_start"));
         Assert.Equal(10, Game.player.lives.Value);
         Assert.Contains("analytics started", Output);
+        Assert.NotNull(Game.gpgInstance);
         Assert.Equal(0.75f, Scene.musicSlider.value);
         Assert.Equal(0.75f, Game.AudioControl.music_audioSource.volume);
         Assert.Equal(0.75f, Game.AudioControl.sfx_audioSource[0].volume);
