@@ -10,7 +10,7 @@ using UnityEngine.UI;
 
 public static class Example
 {
-    public const float Frame = 0.05f;
+    const float Frame = 0.05f;
     const string Commands = "commands: click METHOD, music V, sfx V, down, up, touch Star|Win|Lose, land NAME, leave NAME, popup, wait S, pause, quit, look";
 
     public static void Main()
@@ -112,7 +112,7 @@ public static class Example
         Engine.Step(Frame);
     }
 
-    public static void Wait(float seconds)
+    static void Wait(float seconds)
     {
         for (float t = 0; t < seconds - 1e-4f; t += Frame)
             Engine.Step(Frame);

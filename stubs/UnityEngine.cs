@@ -40,7 +40,6 @@ namespace UnityEngine
                 foreach (var o in objects.Where(o => !o.Root.kept))
                     o.destroyed = true;
                 objects.RemoveAll(o => o.destroyed);
-                coroutines.RemoveAll(c => c.owner.gameObject.destroyed);
                 var build = SceneManager.scenes[sceneToLoad];
                 sceneToLoad = -1;
                 build();
@@ -50,7 +49,7 @@ namespace UnityEngine
             time += deltaTime;
             foreach (var c in objects.SelectMany(o => o.components).OfType<MonoBehaviour>().ToList())
             {
-                if (!c.gameObject.activeInHierarchy || c.gameObject.destroyed)
+                if (!c.gameObject.activeInHierarchy)
                     continue;
                 if (!c.awake)
                     c.Awaken();
@@ -64,11 +63,10 @@ namespace UnityEngine
             }
             foreach (var c in coroutines.ToList())
             {
-                if (c.owner.gameObject.destroyed || c.frame == frame
-                    || c.routine.Current is WaitForSeconds w && w.end > time + 1e-6)
+                if (c.frame == frame || c.routine.Current is WaitForSeconds w && w.end > time + 1e-6)
                     continue;
                 c.frame = frame;
-                if (!c.routine.MoveNext())
+                if (c.owner.gameObject.destroyed || !c.routine.MoveNext())
                     coroutines.Remove(c);
             }
         }
@@ -126,9 +124,8 @@ namespace UnityEngine
         public T GetComponentInChildren<T>()
         {
             var found = GetComponent<T>();
-            foreach (var child in transform.children)
-                if (found == null)
-                    found = child.gameObject.GetComponentInChildren<T>();
+            for (int i = 0; found == null && i < transform.children.Count; i++)
+                found = transform.children[i].gameObject.GetComponentInChildren<T>();
             return found;
         }
 
