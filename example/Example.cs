@@ -238,13 +238,11 @@ public static class Example
 
     static void JumpLevel()
     {
-        // The charge bar comes first, so that its scale is taken before Jump hides it.
-        var charge = Make("Charge", null, 0, 2);
-        charge.AddComponent<ProgressSprite>().barImg = Make("Bar", charge, 0, 2).transform;
         var jump = Hero<Jump>(1);
         jump.MaxJumpForce = 10;
         jump.ChargeSpeed = 1;
-        charge.transform.SetParent(jump.transform);
+        var charge = Make("Charge", jump.gameObject, 0, 2);
+        charge.AddComponent<ProgressSprite>().barImg = Make("Bar", charge, 0, 2).transform;
         Thing("Star", "Star", 3, 1).AddComponent<Rotate>().angleSpeed = 90;
         var laser = Thing("Laser", "Lose", 5, 1);
         laser.AddComponent<SpriteRenderer>();

@@ -5,7 +5,8 @@ using UnityEngine.Advertisements;
 
 public class IOSOnly : MonoBehaviour {
 	void Start () {
-		// Deactivates the object and all its children before their first frame.
-		this.gameObject.SetActive(false);
+		// Off iOS, deactivates the object and all its children before their first frame.
+		if (Application.platform != RuntimePlatform.IPhonePlayer)
+			this.gameObject.SetActive(false);
 	}
 }

@@ -9,7 +9,7 @@ public class ProgressSprite : MonoBehaviour
 
     public float fillAmount
     {
-        // Fill is width relative to the scale captured in Start, e.g. 0.5 means half the starting
+        // Fill is width relative to the scale captured in Awake, e.g. 0.5 means half the starting
         // x scale.
         get { return scale2fill(barImg.localScale); }
         set
@@ -20,7 +20,7 @@ public class ProgressSprite : MonoBehaviour
         }
     }
 
-    void Start()
+    void Awake()
     {
         maxScale = barImg.localScale;
     }

@@ -14,6 +14,6 @@ public class Rotate : MonoBehaviour
 	void Update ()
     {
         // Spins about the negative z axis, angleSpeed degrees per second regardless of frame rate.
-        transform.RotateAround(Vector3.back, angleSpeed * Time.deltaTime);
+        transform.Rotate(Vector3.back, angleSpeed * Time.deltaTime);
 	}
 }

@@ -47,12 +47,14 @@ namespace UnityEngine
             frame++;
             Time.deltaTime = deltaTime;
             time += deltaTime;
-            foreach (var c in objects.SelectMany(o => o.components).OfType<MonoBehaviour>().ToList())
+            // A scene's objects are all awake before any of them starts.
+            var behaviours = objects.SelectMany(o => o.components).OfType<MonoBehaviour>().ToList();
+            foreach (var c in behaviours.Where(c => !c.awake && c.gameObject.activeInHierarchy))
+                c.Awaken();
+            foreach (var c in behaviours)
             {
                 if (!c.gameObject.activeInHierarchy)
                     continue;
-                if (!c.awake)
-                    c.Awaken();
                 if (!c.started)
                 {
                     c.started = true;
@@ -111,8 +113,6 @@ namespace UnityEngine
         {
             var c = new T { gameObject = this };
             components.Add(c);
-            if (c is MonoBehaviour m && activeInHierarchy)
-                m.Awaken();
             return c;
         }
 
@@ -242,7 +242,7 @@ namespace UnityEngine
             return children.FirstOrDefault(c => c.gameObject.name == childName);
         }
 
-        public void RotateAround(Vector3 axis, float angle)
+        public void Rotate(Vector3 axis, float angle)
         {
             eulerAngles += axis * angle;
         }
@@ -317,6 +317,8 @@ namespace UnityEngine
             set { dataPath = value; }
         }
 
+        public static RuntimePlatform platform = RuntimePlatform.Android;
+
         public static SystemLanguage systemLanguage =>
             CultureInfo.CurrentUICulture.TwoLetterISOLanguageName == "ru" ? SystemLanguage.Russian : SystemLanguage.English;
 
@@ -329,6 +331,8 @@ namespace UnityEngine
 
         public static void OpenURL(string url) => Console.WriteLine("open " + url);
     }
+
+    public enum RuntimePlatform { Android, IPhonePlayer }
 
     public class TextAsset : Object
     {

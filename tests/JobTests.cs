@@ -17,6 +17,7 @@ public class JobTests
     public JobTests()
     {
         Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
+        Application.platform = RuntimePlatform.Android;
         CultureInfo.CurrentUICulture = new CultureInfo("en");
         Console.SetOut(output);
         Example.Start();
@@ -65,7 +66,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Labels_ShowTheTextOfTheMachinesLanguage_AndIOSOnlyHides()
+    public void Labels_ShowTheTextOfTheMachinesLanguage_AndIOSOnlyShowsOnIOSOnly()
     {
         Assert.Equal("PLAY", Find("PlayLabel").GetComponent<UnityEngine.UI.Text>().text);
         Assert.Equal("HOLD TO JUMP", Find("Hint").GetComponent<TextMesh>().text);
@@ -79,6 +80,10 @@ public class JobTests
         Assert.Equal("ИГРАТЬ", Find("PlayLabel").GetComponent<UnityEngine.UI.Text>().text);
         Assert.Equal("ДЕРЖИ, ЧТОБЫ ПРЫГНУТЬ", Find("Hint").GetComponent<TextMesh>().text);
         Assert.Equal("ВОССТАНОВИТЬ ПОКУПКИ", Find("RestoreLabel").GetComponent<UnityEngine.UI.Text>().text);
+
+        Application.platform = RuntimePlatform.IPhonePlayer;
+        Example.Start();
+        Assert.True(Find("RestoreLabel").activeSelf);
     }
 
     [Fact]
@@ -106,6 +111,7 @@ public class JobTests
         Do("land Ground", "down", "wait 0.5");
         Assert.True(jump.p.gameObject.activeSelf);
         Assert.InRange(jump.p.fillAmount, 0.5f, 0.6f);
+        Assert.InRange(jump.p.barImg.localScale.x, 0.5f, 0.6f);
         Do("up");
         Assert.False(jump.p.gameObject.activeSelf);
         Assert.InRange(jump.b.velocity.y, 5f, 6f);

@@ -223,9 +223,8 @@ namespace Dordevel
         void SavePlayerData()
         {
             BinaryFormatter bFormatter = new BinaryFormatter();
-            FileStream file = File.Open(savePath, FileMode.Create);
-            bFormatter.Serialize(file, player);
-            file.Close();
+            using (FileStream file = File.Open(savePath, FileMode.Create))
+                bFormatter.Serialize(file, player);
         }
 
         void OnApplicationPause(bool pause)

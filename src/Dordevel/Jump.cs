@@ -32,7 +32,7 @@ namespace Dordevel
 
         public void StartJump()
         {
-            if (Player.instance.hasDied)
+            if (Player.instance.hasDied || !jumpCharge)
                 return;
             
             s.move = true;
