@@ -183,14 +183,10 @@ namespace Dordevel
 
         public static GameData ReadGameDataFromDisk()
         {
-            GameData g = null;
-
             BinaryFormatter bformatter = new BinaryFormatter();
             TextAsset staticdata = Resources.Load("StaticData") as TextAsset;
             Stream stream = new MemoryStream(staticdata.bytes);
-            g = bformatter.Deserialize(stream) as GameData;
-
-            return g;
+            return bformatter.Deserialize(stream) as GameData;
         }
 
         public PlayerData ReadPlayerFromDisk()
@@ -484,10 +480,10 @@ namespace Dordevel
             playerConnections.add = p.lose.Subscribe (u => {
                 ShowInter ();
                 
-                Dictionary<string, object> eventProperties2 = new Dictionary<string, object>();
-                eventProperties2.Add("lives", player.lives.Value);
-                eventProperties2.Add("level", player.lastLevelNum);
-                Amplitude.Instance.logEvent("Lose", eventProperties2);
+                Dictionary<string, object> eventProperties = new Dictionary<string, object>();
+                eventProperties.Add("lives", player.lives.Value);
+                eventProperties.Add("level", player.lastLevelNum);
+                Amplitude.Instance.logEvent("Lose", eventProperties);
 
                 if (player.lives.Value > 0)
                 {

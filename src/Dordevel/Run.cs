@@ -15,9 +15,7 @@ namespace Dordevel
             s.moveVector = new Vector3(Mathf.Min(s.moveVector.x + SpeedStep, MaxSpeed), s.moveVector.y, 0);
 
             // The animator speed parameter follows movement speed.
-            var speed = s.moveVector.x;
-           
-            animator.SetFloat("speed", speed);
+            animator.SetFloat("speed", s.moveVector.x);
         }
 
         void Start()
